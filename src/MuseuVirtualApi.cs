@@ -8,9 +8,9 @@ using UnityEngine;
 /// </summary>
 public class MuseuVirtualApi : MonoBehaviour
 {
-    private string url = "https://api.zentenex.example/api/v1/visitantes";
-    private string urlContribuicoes = "https://api.zentenex.example/api/v1/contribuicoes";
-    private string token = "YOUR_API_TOKEN";
+    public string url = "https://api.zentenex.example/api/v1/visitantes";
+    public string urlContribuicoes = "https://api.zentenex.example/api/v1/contribuicoes";
+    public string token = "YOUR_API_TOKEN";
     /// <summary>
     /// A single callback field is shared by both requests. A newer request replaces it, so an
     /// earlier response still pending is delivered to the latest callback.
@@ -34,6 +34,15 @@ public class MuseuVirtualApi : MonoBehaviour
         return museuVirtualApi;
     }
     
+    /// <summary>
+    /// The callers hand this.callback back to SaveWeb and SaveContribuicaoWeb, so it starts as one
+    /// that logs the reply.
+    /// </summary>
+    void Awake()
+    {
+        this.callback = result => Debug.Log("MuseuVirtualApi: " + result);
+    }
+
     void Start()
     {
         DontDestroyOnLoad(gameObject);
@@ -78,7 +87,6 @@ public class MuseuVirtualApi : MonoBehaviour
 
     /// <summary>
     /// On failure the error string, not a response body, is handed to the JSONObject constructor.
-    /// The callback is invoked without a null check.
     /// </summary>
     IEnumerator WaitForRequest(WWW www)
     {
