@@ -206,24 +206,29 @@ public class MuseuTestes
     [Fact]
     public void PainelAbertoIgnoraCliquesEEsc()
     {
+        void Ignorados()
+        {
+            string tela = this.museu.Tela();
+            foreach (string comando in new[] { "clicar Ceramica", "clicar Pescador", "esc" })
+            {
+                Assert.Equal(tela, this.museu.Executar(comando));
+            }
+        }
+
         this.museu.Executar("esc");
-        Assert.Equal("== MenuPanel ==", this.museu.Executar("clicar Canoa").Split('\n')[0]);
+        Ignorados();
         this.museu.Executar("botao Reclamar");
-        Assert.Equal("== ReclamePanel ==", this.museu.Executar("clicar Pescador").Split('\n')[0]);
-        Assert.Equal("== ReclamePanel ==", this.museu.Executar("esc").Split('\n')[0]);
+        Ignorados();
         this.museu.Executar("escrever Reclamacao Sem luz.");
         this.museu.Executar("botao EnviarReclamacao");
-        Assert.Equal("== MessagePanel ==", this.museu.Executar("clicar Canoa").Split('\n')[0]);
-        Assert.Equal("== MessagePanel ==", this.museu.Executar("esc").Split('\n')[0]);
+        Ignorados();
         this.museu.Executar("botao FecharMensagem");
-
         this.museu.Executar("clicar Pescador");
-        Assert.DoesNotContain("MenuPanel", this.museu.Executar("esc"));
+        Ignorados();
         this.museu.Executar("botao FecharPersonagem");
-
         this.museu.Executar("clicar Canoa");
         this.museu.Executar("botao Documentos");
-        Assert.DoesNotContain("PersonagemPanel", this.museu.Executar("clicar Pescador"));
+        Ignorados();
         this.museu.Executar("botao FecharDocumentos");
 
         // The info modal is open: another exhibit's info replaces it, but no visit is recorded.
