@@ -14,7 +14,7 @@ using System.Web;
 
 public class ServicoWeb : IDisposable
 {
-    public static readonly string[] Caminhos = { "visitantes", "contribuicoes" };
+    static readonly string[] Caminhos = { "visitantes", "contribuicoes" };
 
     readonly HttpListener listener = new HttpListener();
     readonly string token;
