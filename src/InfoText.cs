@@ -46,6 +46,7 @@ public class InfoText : MonoBehaviour
                 // Hits are compared by GameObject name, so any objects that share a name all
                 // respond to the same click.
                 if (hit.transform.gameObject.name == this.gameObject.name && 
+                    !this.menuManager.modalInfoPanel && 
                     !this.menuManager.contributePanel && 
                     !this.menuManager.messagePanel &&
                     !this.menuManager.menuPanelActive &&

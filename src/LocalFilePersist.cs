@@ -53,9 +53,7 @@ public class LocalFilePersist : MonoBehaviour
             {
                 using (var streamWriter = new StreamWriter(fileStream, System.Text.Encoding.UTF8))
                 {
-                    // Fields are joined with ";" and nothing is escaped, so a value containing ";"
-                    // or a line break shifts the columns of that row.
-                    streamWriter.WriteLine(nomecompleto + ";" + datanascimento + ";" + profissao + ";" + endereco + ";" + email + ";" + dataHora + ";" + choice);
+                    streamWriter.WriteLine(this.LinhaCsv(nomecompleto, datanascimento, profissao, endereco, email, dataHora, choice));
                 }
             }
         }
@@ -70,7 +68,7 @@ public class LocalFilePersist : MonoBehaviour
             {
                 using (var streamWriter = new StreamWriter(fileStream, System.Text.Encoding.UTF8))
                 {
-                    streamWriter.WriteLine(nomecompleto + ";" + datanascimento + ";" + profissao + ";" + endereco + ";" + email + ";" + dataHora + ";" + choice);
+                    streamWriter.WriteLine(this.LinhaCsv(nomecompleto, datanascimento, profissao, endereco, email, dataHora, choice));
                 }
             }
         }
@@ -90,9 +88,7 @@ public class LocalFilePersist : MonoBehaviour
             {
                 using (var streamWriter = new StreamWriter(fileStream, System.Text.Encoding.UTF8))
                 {
-                    // The last column is free text from the visitor and carries the same unescaped
-                    // ";" and line-break issue.
-                    streamWriter.WriteLine(nomecompleto + ";" + datanascimento + ";" + email + ";" + dataHora + ";" + choice + ";" + contribuicao);
+                    streamWriter.WriteLine(this.LinhaCsv(nomecompleto, datanascimento, email, dataHora, choice, contribuicao));
                 }
             }
         }
@@ -107,7 +103,7 @@ public class LocalFilePersist : MonoBehaviour
             {
                 using (var streamWriter = new StreamWriter(fileStream, System.Text.Encoding.UTF8))
                 {
-                    streamWriter.WriteLine(nomecompleto + ";" + datanascimento + ";" + email + ";" + dataHora + ";" + choice + ";" + contribuicao);
+                    streamWriter.WriteLine(this.LinhaCsv(nomecompleto, datanascimento, email, dataHora, choice, contribuicao));
                 }
             }
         }
@@ -115,5 +111,14 @@ public class LocalFilePersist : MonoBehaviour
         {
             Debug.Log("Erro ao gravar Arquivo Contribuicoes");
         } 
+    }
+
+    /// <summary>
+    /// Joins the fields with ";", quoting a field that holds ";", a quote or a line break, as CSV
+    /// does, so free text from the visitor stays in its own column and row.
+    /// </summary>
+    private string LinhaCsv(params string[] campos)
+    {
+        return string.Join(";", System.Array.ConvertAll(campos, campo => campo != null && campo.IndexOfAny(new[] { ';', '"', '\r', '\n' }) >= 0 ? "\"" + campo.Replace("\"", "\"\"") + "\"" : campo));
     }
 }

@@ -28,6 +28,7 @@ public class PersonagemInfo : MonoBehaviour
             if (Physics.Raycast(ray, out hit, 100f))
             {
                 if (hit.transform.gameObject.name == this.gameObject.name &&
+                    !this.menuManager.modalInfoPanel &&
                     !this.menuManager.contributePanel &&
                     !this.menuManager.messagePanel &&
                     !this.menuManager.menuPanelActive &&

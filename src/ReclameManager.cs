@@ -39,6 +39,7 @@ public class ReclameManager : MonoBehaviour
     {
         this.menuPanel.SetActive(false);
         this.reclamacao.text = string.Empty;
+        this.error.text = string.Empty;
         this.reclamePanel.SetActive(true);
         this.menuManager.contributePanel = true;
     }

@@ -36,8 +36,7 @@ public class SaveUserPath : MonoBehaviour
 
             if (Physics.Raycast(ray, out hit, 100f))
             {
-                // Unlike InfoText, this also checks modalInfoPanel, so clicks made while an info
-                // modal is open are not recorded.
+                // As in InfoText, clicks made while an info modal is open are not recorded.
                 if (hit.transform.gameObject.name == this.gameObject.name && 
                     !this.menuManager.modalInfoPanel && 
                     !this.menuManager.contributePanel &&

@@ -67,6 +67,7 @@ public class MuseuTestes
         Assert.Contains("[Referencias]\n[Vocabulario]\n[Contribua]\n[Documentos]\n[Fechar]", tela);
         Assert.Contains("Cursor: livre; controle do jogador: desligado", tela);
 
+        this.museu.Executar("botao Fechar");
         tela = this.museu.Executar("clicar Ceramica");
         Assert.Contains("ModalTitleText: Vaso de cerâmica\n-- ModalContent (altura 70) --", tela);
         Assert.Contains("Vaso de barro queimado, decorado com pigmentos naturais.\n[Fechar]", tela);
@@ -79,6 +80,8 @@ public class MuseuTestes
         string tela = this.museu.Executar("botao Referencias");
         Assert.Contains("ModalTitleText: Referências\n-- ModalContent (altura 90) --\nModalContentText: SILVA, J.", tela);
         Assert.Contains("peça 0421.\n[Voltar]\n[Fechar]", tela);
+        // A click in the modal with the exhibit still under the pointer keeps the chosen view.
+        Assert.Equal(tela, this.museu.Executar("clicar Canoa"));
         Assert.StartsWith("Botão não está na tela", this.museu.Executar("botao Vocabulario"));
 
         this.museu.Executar("botao Voltar");
@@ -230,9 +233,7 @@ public class MuseuTestes
         this.museu.Executar("botao Documentos");
         Ignorados();
         this.museu.Executar("botao FecharDocumentos");
-
-        // The info modal is open: another exhibit's info replaces it, but no visit is recorded.
-        Assert.Contains("ModalTitleText: Vaso de cerâmica", this.museu.Executar("clicar Ceramica"));
+        Ignorados();
         Assert.All(this.Linhas("visitantes.csv"), linhas => Assert.EndsWith(";Canoa", Assert.Single(linhas)));
     }
 
