@@ -23,7 +23,7 @@ public class PersonagemManager : MonoBehaviour
     private string pergunta;
     private Sprite sprite;
 
-    private string resposta_x;
+    private string respostaPreenchida;
     private string errorMessage;
 
     private static PersonagemManager personagemManager;
@@ -125,7 +125,7 @@ public class PersonagemManager : MonoBehaviour
 
     private void ColetaDadosPreenchidos()
     {
-        this.resposta_x = this.resposta.text.Trim();
+        this.respostaPreenchida = this.resposta.text.Trim();
     }
 
     private bool ValidaFormulario()
@@ -133,7 +133,7 @@ public class PersonagemManager : MonoBehaviour
         this.errorMessage = string.Empty;
 
         // The answer was trimmed, so input made only of whitespace counts as empty.
-        if (this.resposta_x == string.Empty)
+        if (this.respostaPreenchida == string.Empty)
         {
             this.errorMessage = "Erro: Escreva uma resposta antes de enviar!";
             return false;
@@ -150,8 +150,8 @@ public class PersonagemManager : MonoBehaviour
 
         // The character name goes into the "choice" column, and the answer is prefixed with
         // "Resposta: " in both the CSV row and the web form.
-        this.localFilePersist.SaveContribuicaoLocal(this.gameController.nomecompleto, this.gameController.datanascimento, this.gameController.email, this.gameController.dataHora, this.nomePersonagem, "Resposta: " + this.resposta_x);
-        this.museuVirtualApi.SaveContribuicaoWeb(this.gameController.nomecompleto, this.gameController.datanascimento, this.gameController.email, this.gameController.dataHora, this.nomePersonagem, "Resposta: " + this.resposta_x, this.museuVirtualApi.callback);
+        this.localFilePersist.SaveContribuicaoLocal(this.gameController.nomecompleto, this.gameController.datanascimento, this.gameController.email, this.gameController.dataHora, this.nomePersonagem, "Resposta: " + this.respostaPreenchida);
+        this.museuVirtualApi.SaveContribuicaoWeb(this.gameController.nomecompleto, this.gameController.datanascimento, this.gameController.email, this.gameController.dataHora, this.nomePersonagem, "Resposta: " + this.respostaPreenchida, this.museuVirtualApi.callback);
 
         // The email is sent one second later through Invoke, using the name, question and answer
         // fields as they are at that moment.
@@ -160,7 +160,7 @@ public class PersonagemManager : MonoBehaviour
 
     private void EnviarEmail()
     {
-        this.sendEmail.SendEmailRespostaPersonagem(this.nomePersonagem, this.pergunta, this.resposta_x);
+        this.sendEmail.SendEmailRespostaPersonagem(this.nomePersonagem, this.pergunta, this.respostaPreenchida);
     }
 
 }

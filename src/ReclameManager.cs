@@ -13,7 +13,7 @@ public class ReclameManager : MonoBehaviour
     public InputField reclamacao;
     public Text error;
     
-    private string reclamacao_x;
+    private string reclamacaoPreenchida;
     private string errorMessage;
 
     private MenuManager menuManager;
@@ -76,14 +76,14 @@ public class ReclameManager : MonoBehaviour
 
     private void ColetaDadosPreenchidos()
     {
-        this.reclamacao_x = this.reclamacao.text.Trim();
+        this.reclamacaoPreenchida = this.reclamacao.text.Trim();
     }
 
     private bool ValidaFormulario()
     {
         this.errorMessage = string.Empty;
 
-        if (this.reclamacao_x == string.Empty)
+        if (this.reclamacaoPreenchida == string.Empty)
         {
             this.errorMessage = "Erro: Escreva uma reclamação.";
             return false;
@@ -94,6 +94,6 @@ public class ReclameManager : MonoBehaviour
 
     private void EnviarEmail()
     {
-        this.sendEmail.SendEmailReclamacao(this.reclamacao_x);
+        this.sendEmail.SendEmailReclamacao(this.reclamacaoPreenchida);
     }
 }
