@@ -34,11 +34,9 @@ public class PersonagemInfo : MonoBehaviour
                     !this.menuManager.menuPanelActive &&
                     !this.menuManager.documentPanel)
                 {
-                    string text = string.Empty;
-
                     // textPersonagemInfoAsset must be assigned, since it is read here without a
                     // check.
-                    text = this.textPersonagemInfoAsset.text;
+                    string text = this.textPersonagemInfoAsset.text;
                     
                     this.personagemManager.AtivarModal(this.nomePersonagem, text, this.personagemSprite);
                 }
